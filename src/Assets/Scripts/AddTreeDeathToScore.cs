@@ -1,0 +1,8 @@
+using UnityEngine;
+public class AddTreeDeathToScore : MonoBehaviour
+{
+    public void TreeDied()
+    {
+        TreeCounter.instance.TreeDied();
+    }
+}
