@@ -59,6 +59,26 @@ public class PlayerControls : MonoBehaviour
                             break;
                     }
                     break;
+                case typesOfControl.button:
+                    switch (actuationType)
+                    {
+                        case inputActuationType.onDown:
+                            if (Input.GetButtonDown(inputName))
+                            {
+                                newInput.SetInput(1);
+                            }
+                            break;
+                        case inputActuationType.onRelease:
+                            if (Input.GetButtonUp(inputName))
+                            {
+                                newInput.SetInput(1);
+                            }
+                            break;
+                        case inputActuationType.onAlways:
+                            newInput.SetInput(Input.GetButton(inputName) ? 1 : 0);
+                            break;
+                    }
+                    break;
                 case typesOfControl.axis:
                     newInput.SetInput(invert ? Input.GetAxisRaw(inputName) * -1 : Input.GetAxisRaw(inputName));
                     break;

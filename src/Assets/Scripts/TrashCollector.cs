@@ -26,7 +26,7 @@ public class TrashCollector : MonoBehaviour
 
     public void DropTrash()
     {
-        
+        ChangeTrashAmount(-amountOfTrash);
     }
     [System.Serializable]
     public class IntUnityEvent : UnityEvent<int> { }
