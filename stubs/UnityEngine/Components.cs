@@ -148,7 +148,7 @@ namespace UnityEngine
     // Keys (KeyCode), named buttons and axes (string) and mouse buttons (int), set by the start or a test.
     public static class Input
     {
-        static Dictionary<object, float> set = new Dictionary<object, float>(), now = set, was = set;
+        static Dictionary<object, float> set = new Dictionary<object, float>(), now = new Dictionary<object, float>(), was = now;
         public static Vector3 mousePosition;
 
         public static void Set(object control, float value) => set[control] = value;
@@ -160,7 +160,8 @@ namespace UnityEngine
         }
         internal static void Reset()
         {
-            set = now = was = new Dictionary<object, float>();
+            set = new Dictionary<object, float>();
+            now = was = new Dictionary<object, float>();
             mousePosition = Vector3.zero;
         }
 
