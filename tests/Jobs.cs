@@ -141,7 +141,7 @@ public class Jobs
         Aim(at);
         var junk = Assert.Single(Junk()).GetComponent<Rigidbody2D>();
         Assert.Equal(player.transform.position, junk.transform.position);
-        Assert.Equal(new Vector2(7.2f, 9.6f).x, junk.velocity.x, 0.01);
+        Assert.Equal(7.2, junk.velocity.x, 0.01);
         Assert.Equal(9.6, junk.velocity.y, 0.01);
         Assert.Equal(0, Get<TrashCollector>().amountOfTrash);
         Assert.Single(throws);
@@ -212,8 +212,10 @@ public class Jobs
         EnemyBrain enemy = null;
         Game.Run(60, () => (enemy = Object.FindObjectsOfType<EnemyBrain>().FirstOrDefault(e => e.state == EnemyBrain.enemyState.attack)) != null);
         Assert.Equal(game.tree, enemy.treeFinder.target);
+        var attacks = Times(enemy.OnAttack);
         Game.Run(20, () => health.isDead);
         Assert.True(hurts.Count >= 3);
+        Assert.Equal(hurts, attacks);
         Every(1, hurts);
         Game.Run(2, () => enemy.state == EnemyBrain.enemyState.wander);
         Assert.Null(enemy.treeFinder.target);
@@ -240,13 +242,13 @@ public class Jobs
         Hold("Vertical", 2);
         Game.Run(3);
         Assert.Equal((1, 1), (healing.Count, damaging.Count));
-        Assert.Equal(1 - 0.05 * hurts.Count, game.health, 0.001);
+        Assert.Equal(0.8, game.health, 0.001);
         Every(1, hurts);
         game.DriveTo(() => game.tree.transform.position, 10, () => zones.greenZones.Count > 0);
         var hp = game.health;
         Game.Run(2.5f);
         Assert.Equal(2, healing.Count);
-        Assert.Equal(hp + 0.05 * heals.Count, game.health, 0.001);
+        Assert.Equal(hp + 0.1, game.health, 0.001);
         Every(1, heals);
         Hold("Vertical", 2);
         Game.Run(30, () => health.isDead);
@@ -300,6 +302,7 @@ public class Jobs
         Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
         Game.current.Collect(1);
         Game.current.restart.Invoke();
+        Assert.Equal("0", Game.current.cans.text);
         Game.current.Collect(1);
         Assert.Equal("1", Game.current.cans.text);
         Game.current.title.Invoke();
