@@ -114,7 +114,7 @@ public class GameObject : Object
         var c = new T { gameObject = this };
         Engine.Serialize(c);
         components.Add(c);
-        Engine.Wake(components.OfType<MonoBehaviour>().Where(b => b == c));
+        Engine.Wake(new[] { c }.OfType<MonoBehaviour>());
         return c;
     }
 
@@ -329,7 +329,7 @@ public static class Engine
             g.components.ForEach(c => c.destroyed = true);
         }
         objects.Clear();
-        routines.Clear();
+        Stop(r => true);
         Physics2D.touching.Clear();
     }
 
