@@ -285,6 +285,14 @@ public class Game
         Input.Set("Vertical", 0);
     }
 
+    // Waits for an enemy to come that near the player.
+    public EnemyBrain EnemyWithin(float distance)
+    {
+        EnemyBrain enemy = null;
+        Run(60, () => (enemy = Object.FindObjectsOfType<EnemyBrain>().FirstOrDefault(e => Vector3.Distance(e.transform.position, player.transform.position) < distance)) != null);
+        return enemy;
+    }
+
     // Drives to the nearest trash until the player carries that much.
     public void Collect(int amount)
     {

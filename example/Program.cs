@@ -1,5 +1,3 @@
-using Object = UnityEngine.Object;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -33,8 +31,7 @@ Input.Set(KeyCode.E, 0);
 Say($"the happy text says {game.happy.text}");
 
 Say("wait for an enemy, then throw junk at it");
-EnemyBrain enemy = null;
-Game.Run(60, () => (enemy = Object.FindObjectsOfType<EnemyBrain>().FirstOrDefault(e => Vector3.Distance(e.transform.position, game.player.transform.position) < 6)) != null);
+var enemy = game.EnemyWithin(6);
 for (int i = 0; enemy != null && i < 2 && enemy.state != EnemyBrain.enemyState.flee; i++)
 {
     var aim = game.cam.GetComponent<Camera>().WorldToViewportPoint(enemy.transform.position);

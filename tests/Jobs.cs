@@ -46,12 +46,6 @@ public class Jobs
         Input.mousePosition = new Vector3(v.x * 800, v.y * 600, 0);
         Hold(0, Game.Dt);
     }
-    EnemyBrain EnemyWithin(float distance)
-    {
-        EnemyBrain enemy = null;
-        Game.Run(60, () => (enemy = Object.FindObjectsOfType<EnemyBrain>().FirstOrDefault(e => Vector3.Distance(e.transform.position, player.transform.position) < distance)) != null);
-        return enemy;
-    }
 
     [Fact]
     public void Drive()
@@ -151,7 +145,7 @@ public class Jobs
     public void JunkScaresEnemy()
     {
         game.Collect(1);
-        var enemy = EnemyWithin(4);
+        var enemy = game.EnemyWithin(4);
         var hits = Times(enemy.GetComponent<HitEvent>().OnHit);
         Aim(enemy.transform.position);
         Game.Run(1, () => hits.Count > 0);
