@@ -76,23 +76,22 @@ public class CircleCollider2D : Collider2D { }
 public static class Physics2D
 {
     internal static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
-    static List<Collider2D> Live() => Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider2D>()).ToList();
     static float Distance(Component a, Vector2 b) => Vector3.Distance((Vector2)a.transform.position, b);
 
-    public static Collider2D[] OverlapCircleAll(Vector2 point, float radius) => Live().Where(c => Distance(c, point) < radius + c.worldRadius).ToArray();
+    public static Collider2D[] OverlapCircleAll(Vector2 point, float radius) => Object.FindObjectsOfType<Collider2D>().Where(c => Distance(c, point) < radius + c.worldRadius).ToArray();
 
     // Moves the bodies by their velocity, then sends trigger messages for the pairs that began or stopped overlapping.
     internal static void Simulate(float seconds)
     {
-        foreach (var rb in Engine.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody2D>()).ToList())
+        foreach (var rb in Object.FindObjectsOfType<Rigidbody2D>())
         {
             rb.transform.position += (Vector3)(rb.velocity * seconds);
         }
-        var cols = Live();
+        var cols = Object.FindObjectsOfType<Collider2D>();
         var now = new HashSet<(Collider2D, Collider2D)>();
-        for (int i = 0; i < cols.Count; i++)
+        for (int i = 0; i < cols.Length; i++)
         {
-            for (int j = i + 1; j < cols.Count; j++)
+            for (int j = i + 1; j < cols.Length; j++)
             {
                 Collider2D a = cols[i], b = cols[j];
                 if ((a.attachedRigidbody != null || b.attachedRigidbody != null) && a.attachedRigidbody != b.attachedRigidbody && Distance(a, b.transform.position) < a.worldRadius + b.worldRadius)
