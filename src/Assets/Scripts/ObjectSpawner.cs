@@ -108,18 +108,18 @@ public class ObjectSpawner : MonoBehaviour
     }
     private void OnDrawGizmos()
     {
-        Vector3 tL = new Vector2(spawnAreaSize.x, spawnAreaSize.y);
-        Vector3 tR = new Vector2(-(spawnAreaSize.x), (spawnAreaSize.y));
-        Vector3 bL = new Vector2(spawnAreaSize.x, -(spawnAreaSize.y));
-        Vector3 bR = new Vector2(-(spawnAreaSize.x), -(spawnAreaSize.y));
-        tL += transform.position;
+        Vector3 tR = new Vector2(spawnAreaSize.x, spawnAreaSize.y);
+        Vector3 tL = new Vector2(-(spawnAreaSize.x), (spawnAreaSize.y));
+        Vector3 bR = new Vector2(spawnAreaSize.x, -(spawnAreaSize.y));
+        Vector3 bL = new Vector2(-(spawnAreaSize.x), -(spawnAreaSize.y));
         tR += transform.position;
-        bR += transform.position;
+        tL += transform.position;
         bL += transform.position;
-        Gizmos.DrawLine(tL,tR);
-        Gizmos.DrawLine(tL, bL);
-        Gizmos.DrawLine(bR, bL);
-        Gizmos.DrawLine(bR, tR);
+        bR += transform.position;
+        Gizmos.DrawLine(tR,tL);
+        Gizmos.DrawLine(tR, bR);
+        Gizmos.DrawLine(bL, bR);
+        Gizmos.DrawLine(bL, tL);
     }
 
 

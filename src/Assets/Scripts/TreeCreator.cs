@@ -34,7 +34,7 @@ public class TreeCreator : MonoBehaviour
     }
     public void CreateSeed(float input)
     {
-        if (!this.isActiveAndEnabled) { AbortCrafting(); return; }
+        if (!isActiveAndEnabled) { AbortCrafting(); return; }
         if (input > 0 && !makingTree && trashResource.amountOfTrash >= seedCraftCostInTrash && isInGreenZone())
         {
             StartCoroutine(CraftTree());

@@ -57,7 +57,7 @@ public class TreeStates : MonoBehaviour
         while (isTransitioning && timer != transitionTime)
         {
             timer = Mathf.Min(timer + Time.deltaTime, transitionTime);
-            transform.localScale = currentScale + deltaScale * this.transitionScaleCurve.Evaluate(timer / transitionTime);
+            transform.localScale = currentScale + deltaScale * transitionScaleCurve.Evaluate(timer / transitionTime);
             treeSpriteRenderer.transform.localScale = currentSpriteScale * transitionScaleCurve.Evaluate(timer / transitionTime);
 
             yield return null;
