@@ -11,14 +11,14 @@ using When = PlayerControls.singleInput.inputActuationType;
 // The engine stand-in is static: one test at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// One test a job of ../shared/jobs.md, each on the start's game scene driven through Input and the frame loop,
-// then the rules that the jobs rest on.
-public class Jobs
+// One test for each thing the game does, each on the start's game scene driven through Input and the frame loop,
+// then the rules that these rest on.
+public class GameTests
 {
     readonly Game game;
     GameObject player => game.player;
 
-    public Jobs()
+    public GameTests()
     {
         Game.Start(1);
         game = Game.current;
